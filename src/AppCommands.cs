@@ -29,9 +29,10 @@ namespace BrinoNor.classes
         /// </summary>
         public static void SetBuffer()
         {
+            FrmBuffer formOffsetData = null;
             try
             {
-                var formOffsetData = new FrmBuffer();
+                formOffsetData = new FrmBuffer();
 
                 if (formOffsetData.ShowDialog() == DialogResult.OK)
                 {
@@ -88,6 +89,8 @@ namespace BrinoNor.classes
             }
             finally
             {
+                // As in ShowAbout, the dialog is only hidden when it closes.
+                if (formOffsetData != null) formOffsetData.Dispose();
                 AcFunctions.PrompMsg(AppModule.Translate("PROCESS_ENDED", "Process ended"));
             }
         }
@@ -123,12 +126,18 @@ namespace BrinoNor.classes
 
                 var mnPline = AcFunctions.GetEntityFromObjectId(mainPline);
                 var newRegion = AcFunctions.PolylineToRegion(mainPline);
+                // A polyline that can't become a region is left out of the union, and so is kept.
+                var plinesNotUnited = new ObjectIdCollection();
                 if (newRegion != ObjectId.Null)
                 {
                     foreach (ObjectId objectID in plinesToRemove)
                     {
                         var auxRegion = AcFunctions.PolylineToRegion(objectID);
-                        if (auxRegion == ObjectId.Null) continue;
+                        if (auxRegion == ObjectId.Null)
+                        {
+                            plinesNotUnited.Add(objectID);
+                            continue;
+                        }
                         AcFunctions.RegionUnion(newRegion, auxRegion);
                         // The union has already been applied to newRegion, so this helper region
                         // is no longer needed.
@@ -153,6 +162,7 @@ namespace BrinoNor.classes
                             AcFunctions.PrompMsg(errMsg);
                         }
                     }
+                    foreach (ObjectId objectID in plinesNotUnited) plinesToRemove.Remove(objectID);
                     plinesToRemove.Add(mainPline);
                     plinesToRemove.Add(newRegion);
                     AcFunctions.RemoveEntities(plinesToRemove);
@@ -180,7 +190,7 @@ namespace BrinoNor.classes
                 
                 var plineFromRegion = AcFunctions.GetPlinesFromRegion(region);
 
-                if (plineFromRegion.Count > 0) AcFunctions.RemoveEntity(region);
+                if (plineFromRegion != null && plineFromRegion.Count > 0) AcFunctions.RemoveEntity(region);
             }
             catch (Exception ex)
             {
@@ -466,6 +476,16 @@ namespace BrinoNor.classes
                         AcFunctions.RemoveEntity(lineaux);
                         AcFunctions.RemoveEntity(polyregion);
                         attempt++;
+                    }
+                    else
+                    {
+                        // Without outlines the overlap can't be measured, and the next pass would
+                        // give the same.
+                        AcFunctions.PrompMsg(AppModule.Translate("ERROR_PROCESSING_CUTPOLYGON", "An error occurred while processing the cut polygon"));
+                        AcFunctions.RemoveEntity(regionIntersected);
+                        AcFunctions.RemoveEntity(lineaux);
+                        AcFunctions.RemoveEntity(polyregion);
+                        return false;
                     }
 
                     // Caps the number of measured overlaps so that a target which is never hit

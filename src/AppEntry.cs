@@ -106,8 +106,9 @@ namespace BrinoNor.classes
                 AppModule.HaveTranslations = true;
                 return true;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                MessageBox.Show("Error loading translations file. " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 AppModule.HaveTranslations = false;
                 AppModule.AppIsReady = false;
                 return false;

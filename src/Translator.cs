@@ -59,7 +59,8 @@ namespace BrinoNor.classes
             if (string.IsNullOrWhiteSpace(code)) return result;
             if (string.IsNullOrWhiteSpace(value)) return result;
 
-            result = Translations.Count + 1;
+            // One more than the highest id, so a new id never equals one still in the list.
+            result = _translations.Select(x => x.id).DefaultIfEmpty(0).Max() + 1;
 
             var newtrans = new Translation(code, value, result);
 

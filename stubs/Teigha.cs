@@ -160,11 +160,16 @@ namespace Teigha.DatabaseServices
         public double Area => shape.Area;
         public bool IsNull => shape.Area == 0;
 
-        /// <summary>One region for each closed polyline among the curves.</summary>
+        /// <summary>
+        /// One region for each closed polyline among the curves. A polyline that crosses itself or
+        /// encloses nothing is refused.
+        /// </summary>
         public static DBObjectCollection CreateFromCurves(DBObjectCollection curves)
         {
+            var polygons = curves.OfType<Polyline>().Where(p => p.Closed).Select(p => p.ToPolygon()).ToList();
+            if (polygons.Any(p => !p.IsValid)) throw new ArgumentException("eInvalidInput");
             var regions = new DBObjectCollection();
-            regions.AddRange(curves.OfType<Polyline>().Where(p => p.Closed).Select(p => new Region(p.ToPolygon())));
+            regions.AddRange(polygons.Select(p => new Region(p)));
             return regions;
         }
 

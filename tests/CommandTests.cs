@@ -74,13 +74,15 @@ namespace BrinoNor.Tests
         [Fact]
         public void Plunion_merges_the_closed_polylines_selected_into_outlines_on_the_current_layer()
         {
-            Host.Run(Squares + "LINE\n0,20\n10,20\nPLINE\n0,30\n10,30\n\nTK_PLUNION\n1 4\nTK_PLUNION\n1 2 3 4 5\n");
+            // 6 is closed with two vertices, so it can't become a region and has to stay.
+            Host.Run(Squares + "LINE\n0,20\n10,20\nPLINE\n0,30\n10,30\n\nPLINE\n20,20\n30,20\nC\nTK_PLUNION\n1 4\nTK_PLUNION\n1 2 3 4 5 6\n");
             Assert.Empty(Host.Entities<Region>());
             Assert.Single(Host.Entities<Line>());
             var plines = Host.Entities<Polyline>();
             Assert.Equal(5, plines[0].Handle);
-            Assert.Equal(new[] { 100.0, 175.0 }, plines.Skip(1).Select(p => p.Area).OrderBy(a => a));
-            Assert.All(plines.Skip(1), p => Assert.Equal("0", p.Layer));
+            Assert.Equal(6, plines[1].Handle);
+            Assert.Equal(new[] { 100.0, 175.0 }, plines.Skip(2).Select(p => p.Area).OrderBy(a => a));
+            Assert.All(plines.Skip(2), p => Assert.Equal("0", p.Layer));
         }
 
         [Fact]

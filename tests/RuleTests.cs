@@ -23,6 +23,11 @@ namespace BrinoNor.Tests
             Assert.Equal("{B}", translator.GetTranslation("{B}"));
             AppModule.HaveTranslations = false;
             Assert.Equal("B", AppModule.Translate("B", " "));
+            // After a removal that is not the last entry, a new id must not repeat a kept one.
+            translator.AddTranslation("C", "tres");
+            translator.RemoveTranslation(1);
+            translator.UpdTranslation(translator.AddTranslation("D", "cuatro"), "D", "cinco");
+            Assert.Equal("tres", translator.GetTranslation("C"));
         }
 
         [Fact]
