@@ -69,11 +69,11 @@ namespace BrinoNor.classes
 
                         // One offset call can return several entities. The first layer failure
                         // skips the rest of this set, but the command goes on.
-                        foreach (ObjectId ObjeID in plineOffset)
+                        foreach (ObjectId objectID in plineOffset)
                         {
                             ErrMsg = string.Empty;
 
-                            if (!AcFunctions.SetObjLayer(layerForOffsets, ObjeID, out ErrMsg))
+                            if (!AcFunctions.SetObjLayer(layerForOffsets, objectID, out ErrMsg))
                             {
                                 AcFunctions.PrompMsg(ErrMsg);
                                 break;
@@ -103,13 +103,13 @@ namespace BrinoNor.classes
         {
             try
             {
-                var poliones = AcFunctions.GetInScreen(AppModule.Translate("SELECT_CLOSED_PLINES", "Select closed polylines"), false, true, true, false);
-                if (poliones == null) return;
+                var selectedIds = AcFunctions.GetInScreen(AppModule.Translate("SELECT_CLOSED_PLINES", "Select closed polylines"), false, true, true, false);
+                if (selectedIds == null) return;
                 
                 var plinesToRemove      = new ObjectIdCollection();
                 var mainPline           = ObjectId.Null;
 
-                foreach (ObjectId objectID in poliones)
+                foreach (ObjectId objectID in selectedIds)
                 {
                     var auxEntity  = AcFunctions.GetEntityFromObjectId(objectID);
                     if (auxEntity == null) continue;
