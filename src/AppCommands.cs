@@ -124,7 +124,6 @@ namespace BrinoNor.classes
                 if (mainPline == ObjectId.Null) return;
                 if (plinesToRemove.Count == 0) return;
 
-                var mnPline = AcFunctions.GetEntityFromObjectId(mainPline);
                 var newRegion = AcFunctions.PolylineToRegion(mainPline);
                 // A polyline that can't become a region is left out of the union, and so is kept.
                 var plinesNotUnited = new ObjectIdCollection();
